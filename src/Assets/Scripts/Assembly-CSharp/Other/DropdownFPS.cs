@@ -1,0 +1,47 @@
+using System.Collections;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class DropdownFPS : MonoBehaviour
+{
+    [SerializeField] private TMP_Dropdown dropdown;
+
+    private bool loadingPrefs = true;
+
+    void Start()
+    {
+        int savedFPS = PlayerPrefs.GetInt("FPSSetting", 0);
+        dropdown.value = savedFPS;
+        dropdown.RefreshShownValue();
+        ChangeFPS(savedFPS);
+
+        dropdown.onValueChanged.AddListener(ChangeFPS);
+        StartCoroutine(UpdateSound());
+    }
+
+    public void ChangeFPS(int index)
+    {
+        Debug.Log(loadingPrefs);
+        switch (index)
+        {
+            case 0: Application.targetFrameRate = -1; break;
+            case 1: Application.targetFrameRate = 60; break;
+            case 2: Application.targetFrameRate = 30; break;
+        }
+        PlayerPrefs.SetInt("FPSSetting", index);
+        PlayerPrefs.Save();
+    }
+
+    IEnumerator UpdateSound()
+    {
+        yield return null;
+        loadingPrefs = false;
+    }
+
+    public void PlaySFX()
+    {
+        if (loadingPrefs) return;
+        MusicManager.MenuSFX(true);
+    }
+}

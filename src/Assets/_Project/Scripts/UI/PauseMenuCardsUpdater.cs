@@ -1,0 +1,163 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+
+public class PauseMenuCardsUpdater : MonoBehaviour
+{
+	[SerializeField] private TextMeshProUGUI nameText;
+	[SerializeField] private TextMeshProUGUI damageText;
+	[SerializeField] private TextMeshProUGUI attackSpeedText;
+	[SerializeField] private TextMeshProUGUI criticalHitChanceText;
+	[SerializeField] private TextMeshProUGUI affixText;
+
+	[SerializeField] private PlayerMovement playerMovement;
+	private GameObject weaponIcon;
+	private GameObject weaponObject;
+	private CardName weaponInformation;
+
+	public void UpdateCard()
+	{
+		weaponObject = playerMovement.activeWeapon;
+			
+		// Destroy old weapon icon
+	    if (weaponIcon != null)
+	    {
+		    Destroy(weaponIcon);
+	    }
+	    
+	    // Set weapon icon
+		if (weaponObject != null)
+		{	
+			weaponInformation = playerMovement.activeWeaponInformation;
+			weaponIcon = Instantiate(weaponInformation.cardSprite, new Vector3(0, 30, 0), Quaternion.identity);
+			weaponIcon.transform.SetParent(gameObject.transform, false);
+			
+			// Get affixes
+			WeaponStatsGenerator weaponStats = weaponObject.GetComponent<WeaponStatsGenerator>();
+
+			string GetDescription()
+			{
+				if (weaponStats.type == WeaponStatsGenerator.DamageType.Scimitar)
+				{
+					return "Deals +10% damage after resetting";
+				}
+				else if (weaponStats.type == WeaponStatsGenerator.DamageType.Sai)
+				{
+					return "Critical hits apply <color=#FF1D58>bleeding</color>";
+				}
+				else if (weaponStats.type == WeaponStatsGenerator.DamageType.Mace)
+				{
+					return "Deals +20% damage to enemies with debuffs";
+				}
+				else if (weaponStats.type == WeaponStatsGenerator.DamageType.Dagger)
+				{
+					return "Damage scales with <color=#E2FF81>movement speed</color>";
+				}
+				else if (weaponStats.type == WeaponStatsGenerator.DamageType.Bow)
+				{
+					return "Arrow damage decreases over flight time";
+				}
+				return "null";
+			}
+			
+			nameText.text = $"{weaponInformation.cardName} - <color=yellow>Lv. {ToRoman(weaponStats.level)} (+{weaponStats.quality})</color>";
+			damageText.text = $"<color=#FF5B5B><size=6>{Mathf.RoundToInt(weaponStats.trueDamage)} DPS</size></color> <color=yellow>(+{Mathf.RoundToInt(((weaponStats.trueDamage / weaponStats.baseDPS) - 1) * 100f)}%)</color>";
+
+			attackSpeedText.text = $"{weaponStats.attackFrames / 60f:F2}s Attack Speed";
+
+			criticalHitChanceText.text = $"{weaponStats.criticalHitChance}% <color=#9BA4FF>Critical</color> Chance";
+				
+			// Set main text
+			string affixDescriptions = string.Join("\n> ", weaponStats.affixes.Select(GetAffixDescription));
+			affixText.text = $"{GetDescription()}\n> {affixDescriptions}";
+		}
+	}
+	
+	private string ToRoman(int number)
+	{
+		string[] romanNumerals = new string[] { "", "i", "ii", "iii", "iv", "v", "vi", "vii", "viii", "ix", "x", "xi", "xii", "xiii", "xiv", "xv" };
+
+		if (number < 1 || number > 15)
+			return "";
+
+		return romanNumerals[number];
+	}
+	
+    private string GetAffixDescription(Affix affix)
+    {
+        string GetEffectColor(string effect)
+        {
+            return effect.ToLower() switch
+            {
+                "burning" or "burn" => $"<color=#FF8010>{effect}</color>",
+                "chilled" or "chill" => $"<color=#469AFF>{effect}</color>",
+                "poisoned" or "poison" => $"<color=#00FF30>{effect}</color>",
+                "bleeding" or "bleed" => $"<color=#FF1D58>{effect}</color>",
+                _ => $"<color=white>{effect}</color>"
+            };
+        }
+        
+        // Role-based critical hit color
+        string GetCriticalChanceColor(float chance)
+        {
+           return chance <= 20
+               ? $"<color=#86D98C>+{chance}%</color> <color=#9BA4FF>critical</color> <color=#86D98C>chance</color>"
+               : $"<color=#FFC323>+{chance}%</color> <color=#9BA4FF>critical</color> <color=#FFC323>hit chance</color>";
+        }
+        // Role-based evade chance color
+        string GetEvadeChanceColor(float chance)
+        {
+	        return chance <= 30
+		        ? $"<color=#86D98C>{affix.value}% to evade incoming damage</color>"
+		        : $"<color=#FFC323>{chance}% to evade incoming damage</color>";
+        }
+        
+        // Role-based base damage color
+        string GetBaseDamageColor(float damage)
+        {
+	        return damage < 45
+		        ? $"<color=#86D98C>+{damage}%</color> <color=#FF5B5B>damage</color>"
+		        : $"<color=#FFC323>+{damage}%</color> <color=#FF5B5B>damage</color>";
+        }
+        
+      string GetDamageEffectColor(float value)
+      {
+	      return value != 35
+		      ? $"<color=#86D98C>+{affix.value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#86D98C>enemies</color>"
+		      : $"<color=#FFC323>+{affix.value}% damage to</color> {GetEffectColor(affix.targetEffect)} <color=#FFC323>enemies</color>";
+      }
+
+        /// <summary>
+        /// Returns a formatted string for each affix type, dynamically updating the description.
+        /// </summary>
+        return affix.type switch
+        {
+	        AffixType.BaseDamageBoost => GetBaseDamageColor(affix.value),
+	        AffixType.DamageVsEffect => GetDamageEffectColor(affix.value),
+
+            AffixType.ApplyEffect => 
+                $"<color=#86D98C>+{affix.value}% chance to {GetEffectColor(affix.targetEffect)} enemies</color>",
+
+            AffixType.OnKillSpeedBoost => 
+                $"<color=#86D98C>Increase</color> <color=#E2FF81>movement speed</color> <color=#86D98C>after a kill</color>",
+
+            AffixType.CritialHitChance => GetCriticalChanceColor(affix.value),
+
+            AffixType.BelowHalfHealthBoost => 
+                $"<color=#86D98C>+{affix.value}% damage below 50%</color> <color=#FF7DC6>health</color>",
+
+            AffixType.EvadeAttack => GetEvadeChanceColor(affix.value),
+
+            AffixType.EmpowerAttack => 
+                $"<color=#EEA2FF>{affix.value}% chance to</color> <color=#FFFFFF>empower</color> <color=#EEA2FF>the weapon after a hit</color>",
+
+            AffixType.ChainLightning => 
+                $"<color=#EEA2FF>50% chance to</color> <color=#00FFF8>chain lightning</color> <color=#EEA2FF>to {affix.value} nearby {(affix.value == 1 ? "enemy" : "enemies")}</color>",
+
+            AffixType.LifeSteal => 
+                $"<color=#FFC323>Restores {affix.value}%</color> <color=#FF7DC6>health</color> <color=#FFC323>on hit</color>",
+
+            _ => "Unknown affix"
+        };
+    }
+}

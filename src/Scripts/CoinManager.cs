@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CoinManager : MonoBehaviour
+{
+    public static float coins;
+
+    void Start()
+    {
+        coins = 0f;
+    }
+}
