@@ -53,6 +53,8 @@ public class SettingSaver : MonoBehaviour
         {
             PlayerPrefs.SetInt("MouseDisabled", 0);
         }
+
+        loadingPrefs = false;
     }
 
     //Volume
