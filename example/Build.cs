@@ -75,6 +75,7 @@ public static class Build
     public static GameObject Button(string name, GameObject parent, Action onClick, bool active = true)
     {
         var go = Ui(name, parent, active);
+        Text("Label", go, name.Replace("Button", ""));
         clicks[go] = onClick;
         return go;
     }

@@ -50,6 +50,17 @@ namespace UnityEngine.InputSystem
         }
 
         // A plain binding (path) or a 2DVector composite (parts).
+        // Unity logs an exception thrown in a callback and goes on
+        static void Fire(Action<CallbackContext> callbacks, CallbackContext context)
+        {
+            if (callbacks == null) return;
+            foreach (Action<CallbackContext> callback in callbacks.GetInvocationList())
+            {
+                try { callback(context); }
+                catch (Exception e) { Debug.LogError($"Exception in input callback {callback.Method.Name}: {e.GetType().Name}: {e.Message}"); }
+            }
+        }
+
         internal sealed class Binding
         {
             public string path;
@@ -171,13 +182,13 @@ namespace UnityEngine.InputSystem
                 SetState(pressed, x, y, magnitude);
                 if (pressed)
                 {
-                    started?.Invoke(context);
+                    Fire(started, context);
                     if (enabled)
-                        performed?.Invoke(context);
+                        Fire(performed, context);
                 }
                 else
                 {
-                    canceled?.Invoke(context);
+                    Fire(canceled, context);
                 }
                 return;
             }
@@ -188,7 +199,7 @@ namespace UnityEngine.InputSystem
             if (type == InputActionType.PassThrough)
             {
                 SetState(false, x, y, magnitude);
-                performed?.Invoke(context);
+                Fire(performed, context);
                 return;
             }
 
@@ -198,17 +209,17 @@ namespace UnityEngine.InputSystem
             SetState(actuated, x, y, magnitude);
             if (actuated && !wasInProgress)
             {
-                started?.Invoke(context);
+                Fire(started, context);
                 if (enabled)
-                    performed?.Invoke(context);
+                    Fire(performed, context);
             }
             else if (actuated)
             {
-                performed?.Invoke(context);
+                Fire(performed, context);
             }
             else if (wasInProgress)
             {
-                canceled?.Invoke(context);
+                Fire(canceled, context);
             }
         }
 
