@@ -105,10 +105,6 @@ public static class Host
         return !Application.quitRequested;
     }
 
-    // UI slid out of the 1920 x 1080 canvas
-    static bool OffScreen(Transform t) =>
-        t != null && (t is RectTransform r && (Math.Abs(r.anchoredPosition.x) > 960 || Math.Abs(r.anchoredPosition.y) > 540) || OffScreen(t.parent));
-
     static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 
     // The scene, every active text, Cyrus, and the sounds and log lines since the last screen
@@ -116,7 +112,7 @@ public static class Host
     {
         var s = new StringBuilder();
         s.AppendLine($"== {SceneManager.GetActiveScene().name}  time {Time.time:F2}s  timeScale {Time.timeScale}");
-        foreach (var text in World.SceneObjects.SelectMany(g => g.GetComponents<TMP_Text>()).Where(t => t.enabled && t.text != "" && !OffScreen(t.transform)))
+        foreach (var text in World.SceneObjects.SelectMany(g => g.GetComponents<TMP_Text>()).Where(t => t.enabled && t.text != ""))
             s.AppendLine($"  {PathOf(text.transform)}: {text.text.Replace("\n", " | ")}");
         var cyrus = Named("Cyrus");
         if (cyrus != null)

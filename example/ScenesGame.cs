@@ -39,14 +39,10 @@ public static partial class Scenes
         Image("LoadingScreen", canvas).color = Color.black;
         var compiling = Ui("Compiling", canvas, false);
         Add<CompilingLevelText>(compiling, ("textComponent", compiling.AddComponent<TextMeshProUGUI>()), ("phaseInterval", 0.3f));
-        // Active but off screen: GhostAI finds it in Start, GhostWarning slides it in and hides it
-        var warning = Ui("GhostWarning", canvas);
-        var background = Image("Background", warning).gameObject;
+        var warning = Ui("GhostWarning", canvas, false);
         var group = Ui("TextGroup", warning);
         Text("WarningText", group, "The ghost is coming!");
-        ((RectTransform)background.transform).anchoredPosition = new Vector2(-2022f, 154f);
-        ((RectTransform)group.transform).anchoredPosition = new Vector2(-2047.593f, 170.8962f);
-        Add<GhostWarning>(warning, ("textBackground", background), ("textGroup", group));
+        Add<GhostWarning>(warning, ("textBackground", Image("Background", warning).gameObject), ("textGroup", group));
         var timer = Text("Timer", canvas);
         var coins = Text("Coins", canvas);
         Add<CoinText>(coins.gameObject, ("coinText", coins));

@@ -137,6 +137,15 @@ public class DungeonTests : GameTest
         for (int i = 0; i < 40 && PlayerHealth.health == 100; i++) Do("wait 1");
         Assert.Equal(100 - 100 / 2.9f, PlayerHealth.health, 3);
         Assert.True(ghost.GetComponent<GhostAI>().moveSpeed > 2f);
+
+        // The next depth's ghost comes with its warning too
+        var rooms = Find("RoomManager").GetComponent<RoomManager>();
+        Find("RoomManager").GetComponent<SingletonManager>().LoadNewDungeon();
+        Do("wait 3");
+        for (int i = 0; i < 60 && !rooms.loadPlayer; i++) Do("wait 0.5");
+        timer.time = 119.5f;
+        Do("wait 0.6");
+        Assert.NotNull(Find("GhostWarning"));
     }
 
     [Fact]

@@ -23,7 +23,7 @@ public class GhostAI : MonoBehaviour
         spriteRenderer.enabled = false;
         
         player = GameObject.Find("Cyrus").transform;
-        ghostWarning = GameObject.Find("GameCamera/Canvas/GhostWarning");
+        ghostWarning = GameObject.Find("GameCamera").transform.Find("Canvas/GhostWarning").gameObject;
     }
 
     public System.Collections.IEnumerator AttackTime()
