@@ -73,7 +73,7 @@ public class WeaponDamage : MonoBehaviour
             {
                 foreach(string effect in enemy.enemyEffects)
                 {
-                    if(effect == affix.targetEffect)
+                    if(affix.targetEffect.StartsWith(effect))
                     {
                         increase += affix.value;
                         break;
