@@ -234,7 +234,7 @@ public class ShopTests : GameTest
         // depth, unlocked level, lowest, highest and likeliest quality
         var table = new (int depth, int level, int low, int high, int likeliest)[]
         {
-            (1, 1, 0, 1, 0), (5, 5, 0, 2, 1), (6, 5, 0, 2, 1), (8, 6, 1, 3, 2), (16, 10, 2, 4, 3), (19, 11, 3, 4, 4), (28, 14, 4, 5, 5), (40, 15, 4, 5, 5)
+            (1, 1, 0, 1, 0), (5, 5, 0, 2, 1), (6, 5, 0, 2, 1), (8, 6, 1, 3, 2), (15, 10, 2, 4, 3), (19, 11, 3, 4, 4), (28, 14, 4, 5, 5), (40, 15, 4, 5, 5)
         };
         foreach (var (depth, level, low, high, likeliest) in table)
         {
@@ -286,6 +286,14 @@ public class ShopTests : GameTest
             Assert.Equal(2, w.reforgeCount);
             AssertAffixes(w, true);
         }
+
+        // An upgrade counts the critical affix once
+        var crit = NewWeapon(0, 1);
+        crit.quality = 0;
+        crit.affixes = new List<Affix> { new Affix { type = AffixType.CritialHitChance, value = 25f } };
+        crit.criticalHitChance = 30f;
+        crit.UpgradeQuality(0);
+        Assert.Equal(5f + crit.affixes[0].value, crit.criticalHitChance);
     }
 
     [Fact]

@@ -71,6 +71,7 @@ public class WeaponStatsGenerator : MonoBehaviour
     public void UpgradeQuality(int upgradeValue)
     {
         criticalHitChanceIncrease = 0;
+        criticalHitChance = criticalHitChanceBase;
         quality += upgradeValue;
         qualityIncreaseCount += upgradeValue;
 
