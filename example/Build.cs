@@ -34,8 +34,13 @@ public static class Build
     public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
     {
         var c = go.AddComponent<T>();
-        foreach (var (field, value) in fields) World.Set(c, field, value);
+        Set(c, fields);
         return c;
+    }
+
+    public static void Set(Component target, params (string field, object value)[] fields)
+    {
+        foreach (var (field, value) in fields) World.Set(target, field, value);
     }
 
     public static BoxCollider2D Box(GameObject go, float width, float height, bool trigger = false)

@@ -128,11 +128,6 @@ public static partial class Scenes
         Add<SpawnPoint>(spawn, ("ghostRoom", Prefabs.GhostRoom));
     }
 
-    static void Set(Component target, params (string field, object value)[] fields)
-    {
-        foreach (var (field, value) in fields) World.Set(target, field, value);
-    }
-
     // A weapon card: name, damage, attack speed, critical chance and affix lines
     static GameObject Card<T>(string name, GameObject parent, PlayerMovement movement) where T : Component
     {

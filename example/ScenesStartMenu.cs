@@ -40,16 +40,12 @@ public static partial class Scenes
         var turningToggle = Ui("PreciseTurningToggle", options).AddComponent<Toggle>();
         var mouseToggle = Ui("MouseToggle", options).AddComponent<Toggle>();
         var dropdown = Ui("FPSDropdown", options).AddComponent<TMP_Dropdown>();
-        dropdown.options.AddRange(new[] { "Unlimited", "60", "30" });
         var back = Button("BackButton", options, startScreen.Options);
 
         var loading = Image("LoadingScreen", canvas);
         loading.color = new Color(0, 0, 0, 0);
         loading.enabled = false;
-        World.Set(startScreen, "loadingScreen", loading);
-        World.Set(startScreen, "backButton", back);
-        World.Set(startScreen, "playButton", play);
-        World.Set(startScreen, "optionsMenu", options);
+        Set(startScreen, ("loadingScreen", loading), ("backButton", back), ("playButton", play), ("optionsMenu", options));
 
         var settings = Add<SettingSaver>(Obj("SettingSaver"), ("audioMixer", new AudioMixer()), ("musicSlider", musicSlider),
             ("SFXSlider", sfxSlider), ("turningToggle", turningToggle), ("mouseToggle", mouseToggle));

@@ -32,7 +32,6 @@ namespace UnityEngine
     {
         internal string stateName;
         public float normalizedTime;
-        public float length;
         public bool IsName(string name) => stateName == name;
     }
 
@@ -76,12 +75,10 @@ namespace UnityEngine
             Enter(s);
         }
 
-        public void Play(string stateName) => CrossFade(stateName, 0f);
-
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             var s = Current;
-            return s == null ? new AnimatorStateInfo() : new AnimatorStateInfo { stateName = s.name, length = s.length, normalizedTime = stateTime / s.length };
+            return s == null ? new AnimatorStateInfo() : new AnimatorStateInfo { stateName = s.name, normalizedTime = stateTime / s.length };
         }
 
         // Unity puts an animator back in its default state when its object is enabled again

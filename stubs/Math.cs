@@ -8,7 +8,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 up => new Vector2(0, 1);
         public static Vector2 right => new Vector2(1, 0);
         public float magnitude => MathF.Sqrt(x * x + y * y);
         public float sqrMagnitude => x * x + y * y;
@@ -73,7 +72,6 @@ namespace UnityEngine
         public float angle;
         public static Quaternion identity => new Quaternion();
         public static Quaternion Euler(float x, float y, float z) => new Quaternion { angle = Mathf.Repeat(z, 360f) };
-        public Vector3 eulerAngles => new Vector3(0, 0, angle);
         public static float Angle(Quaternion a, Quaternion b)
         {
             float d = Mathf.Repeat(a.angle - b.angle, 360f);
@@ -122,7 +120,6 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
         public Vector3 extents => size * 0.5f;
         public Vector3 min => center - extents;
-        public Vector3 max => center + extents;
     }
 
     public static class Mathf

@@ -43,7 +43,6 @@ namespace UnityEngine
         }
 
         internal Vector2 Center => transform.TransformPoint(offset);
-        public virtual Bounds bounds => new Bounds(Center, Vector3.zero);
         internal bool Usable => enabled && !destroyed && gameObject.Live;
     }
 
@@ -58,7 +57,7 @@ namespace UnityEngine
                 return new Vector2(Math.Abs(size.x * s.x) / 2, Math.Abs(size.y * s.y) / 2);
             }
         }
-        public override Bounds bounds => new Bounds(Center, new Vector3(Half.x * 2, Half.y * 2, 0));
+        public Bounds bounds => new Bounds(Center, new Vector3(Half.x * 2, Half.y * 2, 0));
     }
 
     public class CircleCollider2D : Collider2D
@@ -72,7 +71,6 @@ namespace UnityEngine
                 return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y));
             }
         }
-        public override Bounds bounds => new Bounds(Center, new Vector3(WorldRadius * 2, WorldRadius * 2, 0));
     }
 
     public class Collision2D

@@ -43,11 +43,7 @@ namespace UnityEngine
 
         public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
 
-        public Vector3 TransformPoint(Vector3 local)
-        {
-            if (parentValue == null) return position + rotation * Vector3.Scale(lossyScale, local);
-            return position + rotation * Vector3.Scale(lossyScale, local);
-        }
+        public Vector3 TransformPoint(Vector3 local) => position + rotation * Vector3.Scale(lossyScale, local);
 
         public Vector3 position
         {

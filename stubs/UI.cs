@@ -4,14 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
     public class UnityEvent<T0>
     {
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void Invoke(T0 arg0)
         {
             foreach (var l in listeners.ToArray()) l(arg0);
@@ -112,8 +110,6 @@ namespace TMPro
     public class TMP_Dropdown : Behaviour
     {
         [SerializeField] int selected;
-        public List<string> options = new List<string>();
-        public string captionText;
         public UnityEvent<int> onValueChanged { get; } = new UnityEvent<int>();
         public int value
         {
@@ -125,6 +121,7 @@ namespace TMPro
                 onValueChanged.Invoke(value);
             }
         }
-        public void RefreshShownValue() { captionText = selected < options.Count ? options[selected] : selected.ToString(); }
+        // Nothing is drawn
+        public void RefreshShownValue() { }
     }
 }

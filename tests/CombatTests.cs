@@ -246,7 +246,7 @@ public class CombatTests : GameTest
         Assert.Equal(9f, PlayerMovement.moveSpeed);
 
         // Held against a wall for 5 s in a row
-        var wall = Object.FindObjectsByType<BoxCollider2D>(FindObjectsSortMode.None).First(c => c.gameObject.layer == LayerMask.NameToLayer("Walls") && !c.isTrigger).transform;
+        var wall = World.SceneObjects.First(g => g.layer == LayerMask.NameToLayer("Walls") && g.GetComponent<BoxCollider2D>() is { isTrigger: false }).transform;
         var stuck = Dummy();
         stuck.transform.position = wall.position;
         Do("wait 4");
