@@ -70,6 +70,11 @@ public static class Host
         if (p.Length == 0) return true;
         float Arg(int i) => float.Parse(p[i], CultureInfo.InvariantCulture);
         GameObject target = p.Length > 1 ? Named(p[1]) : null;
+        if (p[0] is "press" or "hold" or "release" && (p.Length < 2 || !keys.ContainsKey(p[1])))
+        {
+            Console.WriteLine($"Unknown key: {line}");
+            return true;
+        }
         switch (p[0])
         {
             case "press":

@@ -32,6 +32,7 @@ public class PlayerWeaponManager : MonoBehaviour
     void OnDisable()
     {
         attack.Disable();
+        attack.performed -= Attack;
     }
 
     //Animation For Attack

@@ -105,6 +105,7 @@ public class PlayerMenuManager : MonoBehaviour
         else if (cardsOpen) Cards();
         else if (healthPotionCardsOpen) PotionCards(null);
         else if (blacksmithOpen) BlacksmithCard();
+        else if (mapOpen) Map(context);
         else
         {
             ExitPauseMenu();

@@ -126,6 +126,8 @@ public class PlayerMovement : MonoBehaviour
         look?.Disable();
         dodge?.Disable();
 
+        if (interact != null)
+            interact.started -= Interact;
         if (dodge != null)
             dodge.performed -= CheckDodgeValidity;
     }

@@ -80,6 +80,10 @@ public class RoomManager : MonoBehaviour
                 if (spawnPoints[i] == null)
                     spawnPoints.RemoveAt(i);
             }
+
+            //All Remaining Spawn Points Were Destroyed
+            if (spawnPoints.Count == 0)
+                return;
             
             //Begins Room Placemnet
             activeRoomPlacement = true;
