@@ -137,6 +137,12 @@ public class DungeonTests : GameTest
         for (int i = 0; i < 40 && PlayerHealth.health == 100; i++) Do("wait 1");
         Assert.Equal(100 - 100 / 2.9f, PlayerHealth.health, 3);
         Assert.True(ghost.GetComponent<GhostAI>().moveSpeed > 2f);
+        // It floats about Cyrus's height, not ever further off
+        for (int i = 0; i < 9; i++)
+        {
+            Do("wait 0.1");
+            Assert.InRange(ghost.transform.position.y - Find("Cyrus").transform.position.y, -1.5f, 1.5f);
+        }
 
         // The next depth's ghost comes with its warning too
         var rooms = Find("RoomManager").GetComponent<RoomManager>();

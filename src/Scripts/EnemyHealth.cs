@@ -49,6 +49,7 @@ public class EnemyHealth : MonoBehaviour
     [SerializeField] GameObject poisonCloud;
     [SerializeField] GameObject bloodDamage;
     [SerializeField] GameObject chillParticles;
+    private GameObject chillPrefab; // Kept when a chill is applied again
     public bool isChilled;
     
     //Knockback
@@ -440,7 +441,6 @@ public class EnemyHealth : MonoBehaviour
         float timeElapsed = 0f;
         float duration = effect == "bleed" || effect == "poison" ? 3f : 5f;
 
-        GameObject chillPrefab = null;
         bool isChilledEffect = effect == "chill";
 
         if (effect == "chill")
@@ -450,7 +450,8 @@ public class EnemyHealth : MonoBehaviour
                 ? spriteRenderer.bounds.center
                 : transform.Find("Torso").transform.position;
 
-            chillPrefab = Instantiate(chillParticles, center, Quaternion.identity, transform);
+            if (chillPrefab == null)
+                chillPrefab = Instantiate(chillParticles, center, Quaternion.identity, transform);
             isChilled = true;
         }
 

@@ -54,8 +54,8 @@ public class GhostAI : MonoBehaviour
                 rb.linearVelocity = Vector2.zero;
             }
 
-            // Sine wave floating
-            float offsetY = Mathf.Sin(time) * floatAmplitude;
+            // Sine wave floating (the change since last frame, as the body keeps the last offset)
+            float offsetY = (Mathf.Sin(time) - Mathf.Sin(time - Time.deltaTime * floatFrequency)) * floatAmplitude;
             transform.position = new Vector3(transform.position.x, rb.position.y + offsetY, transform.position.z);
             
             speedTime += Time.deltaTime;

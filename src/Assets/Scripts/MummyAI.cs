@@ -83,6 +83,7 @@ public class MummyAI : MonoBehaviour
 
     private IEnumerator TriggerAttack()
     {
+        attackCooldown = true; // One attack at a time, from its wind-up on
         yield return new WaitForSeconds(0.1f);
 
         animator.CrossFade("MummyAttack", 0f);

@@ -87,6 +87,7 @@ public class RatAI : MonoBehaviour
 
     private IEnumerator TriggerAttack()
     {
+        attackCooldown = true; // One attack at a time, from its wind-up on
         yield return new WaitForSeconds(0.1f);
 
         animator.CrossFade("RatAttack", 0f);

@@ -58,12 +58,12 @@ public class SkeletonAI : MonoBehaviour
         {
             if (player.transform.position.x < transform.position.x)
             {
-                transform.localScale = new Vector3(-1f, 1f, transform.position.z);
+                transform.localScale = new Vector3(-1f, 1f, transform.localScale.z);
                 healthBar.transform.localScale = new Vector3(-1f, healthBar.transform.localScale.y, healthBar.transform.localScale.z);
             }
             else
             {
-                transform.localScale = new Vector3(1f, 1f, transform.position.z);
+                transform.localScale = new Vector3(1f, 1f, transform.localScale.z);
                 healthBar.transform.localScale = new Vector3(1f, healthBar.transform.localScale.y, healthBar.transform.localScale.z);
             }
         }

@@ -32,13 +32,13 @@ public class SludgeAI : MonoBehaviour
         #region Player Direction Code
         if (player.transform.position.x < gameObject.transform.position.x)
         {
-            transform.localScale = new Vector3(1f, transform.localScale.y, transform.localScale.x);
-            healthBar.transform.localScale = new Vector3(1f, transform.localScale.y, transform.localScale.x);
+            transform.localScale = new Vector3(1f, transform.localScale.y, transform.localScale.z);
+            healthBar.transform.localScale = new Vector3(1f, healthBar.transform.localScale.y, healthBar.transform.localScale.z);
         }
         else
         {
-            transform.localScale = new Vector3(-1f, transform.localScale.y, transform.localScale.x);
-            healthBar.transform.localScale = new Vector3(-1f, transform.localScale.y, transform.localScale.x);
+            transform.localScale = new Vector3(-1f, transform.localScale.y, transform.localScale.z);
+            healthBar.transform.localScale = new Vector3(-1f, healthBar.transform.localScale.y, healthBar.transform.localScale.z);
         }
         #endregion
 

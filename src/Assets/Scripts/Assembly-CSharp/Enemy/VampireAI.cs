@@ -132,7 +132,7 @@ public class VampireAI : MonoBehaviour
         batActive = false;
 
         spriteRenderer.enabled = true;
-        warningSign.SetActive(true);
+        warningSign.SetActive(false);
         healthBar.SetActive(true);
         boxCollider2D.enabled = true;
     }
