@@ -42,8 +42,10 @@ public class CombatTests : GameTest
 
     static float Bar(EnemyHealth enemy) => enemy.transform.Find("HealthBar/Red").localScale.x;
 
-    // The latest damage number shown
-    static string Popup() => World.SceneObjects.Where(g => g.name == "DamagePopup (Clone)").Select(g => g.GetComponent<TextMeshPro>().text).Last(t => char.IsDigit(t[0]));
+    // The latest damage number shown, and its colour
+    static TextMeshPro LastPopup() => World.SceneObjects.Where(g => g.name == "DamagePopup (Clone)").Select(g => g.GetComponent<TextMeshPro>()).Last(t => char.IsDigit(t.text[0]));
+
+    static string Popup() => LastPopup().text;
 
     static int Count(string name) => World.SceneObjects.Count(g => g.name == name);
 
@@ -140,6 +142,16 @@ public class CombatTests : GameTest
             Do("wait 0.1");
             Assert.True(spawner == null);
         }
+
+        // A rat or mummy in reach starts one attack, which then plays on from its start
+        foreach (var (kind, dy) in new[] { (0, 0f), (1, -1f) })
+        {
+            var animator = Object.Instantiate(Prefabs.Enemies[kind], Cyrus.position + new Vector3(0.5f, dy), Quaternion.identity).GetComponent<Animator>();
+            for (int i = 0; i < 30 && !animator.GetCurrentAnimatorStateInfo(0).IsName(Prefabs.Enemies[kind].name + "Attack"); i++) Host.Wait(Host.FrameTime);
+            Host.Wait(0.1f);
+            Assert.InRange(animator.GetCurrentAnimatorStateInfo(0).normalizedTime, 0.19f, 0.25f);
+            Object.Destroy(animator.gameObject);
+        }
         NoExceptions();
     }
 
@@ -207,6 +219,7 @@ public class CombatTests : GameTest
         Do("wait 1.7");
         Assert.Equal(new[] { "burn", "chill" }, rat.enemyEffects.OrderBy(e => e));
         Assert.Equal(1 - 12.5f / 30, Bar(rat), 3);
+        Assert.Equal(1, Count("ChillParticles (Clone)"));
         Do("wait 2");
         Assert.Equal(new[] { "burn", "chill" }, rat.enemyEffects.OrderBy(e => e));
         Do("wait 1.5");
@@ -214,6 +227,7 @@ public class CombatTests : GameTest
         Assert.Equal(0, rat.transform.Find("IconHolder").childCount);
         Assert.Equal(1 - 16.5f / 30, Bar(rat), 3);
         Assert.False(rat.isChilled);
+        Assert.Equal(0, Count("ChillParticles (Clone)"));
         Assert.Equal(3.5f, ai.moveSpeed);
         NoExceptions();
     }
@@ -331,12 +345,15 @@ public class CombatTests : GameTest
         Do("wait 1");
         weapon.weaponStatsGenerator.affixes = new List<Affix> { new Affix { type = AffixType.EmpowerAttack, value = 100f } };
         Dummy();
-        Do("click", "wait 1");
+        Do("click", "wait 0.1");
+        Assert.Equal(Orange, (Color32)LastPopup().color);
+        Do("wait 0.9");
         Assert.True(weapon.empowered);
         Assert.Equal(1, Count("EmpowerIcon (Clone)"));
         var mummy = Dummy(1, 3.5f);
         Dummy();
         Do("click", "wait 0.2");
+        Assert.Equal(Red, (Color32)LastPopup().color);
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Camera.main.orthographicSize < 6.5f);
         Do("wait 1");

@@ -255,9 +255,14 @@ public class ShopTests : GameTest
         var effects = w.affixes.Where(a => a.targetEffect != null).Select(a => a.targetEffect).ToList();
         Assert.Equal(effects.Count, effects.Distinct().Count());
         AssertPrices(w);
+        // Critical chance, damage and evade follow the affixes the weapon holds
+        Assert.Equal(5f + w.affixes.Where(a => a.type == AffixType.CritialHitChance).Sum(a => a.value), w.criticalHitChance);
+        float boost = w.affixes.FirstOrDefault(a => a.type == AffixType.BaseDamageBoost)?.value ?? 0f;
+        float levelMod = Mathf.Pow(1.44f, w.level - 1) - 1, qualityMod = Mathf.Exp(0.22f * w.quality) - 1;
+        Assert.Equal(w.baseDamage / (w.attackFrames / 60f) * (1f + levelMod + qualityMod) * (1f + boost / 100f), w.trueDamage, 3);
+        Assert.Equal(w.affixes.FirstOrDefault(a => a.type == AffixType.EvadeAttack)?.value ?? 0f, w.evadeChance);
         if (!fresh) return;
         Assert.All(w.affixes, a => Assert.Contains(a.value, AffixValues(a.type, w.quality)));
-        Assert.Equal(5f + w.affixes.Where(a => a.type == AffixType.CritialHitChance).Sum(a => a.value), w.criticalHitChance);
     }
 
     [Fact]
@@ -269,16 +274,14 @@ public class ShopTests : GameTest
         {
             var w = NewWeapon(i, 1 + i % 40);
             AssertAffixes(w, true);
-            float boost = w.affixes.FirstOrDefault(a => a.type == AffixType.BaseDamageBoost)?.value ?? 0f;
-            float levelMod = Mathf.Pow(1.44f, w.level - 1) - 1, qualityMod = Mathf.Exp(0.22f * w.quality) - 1;
-            Assert.Equal(w.baseDamage / (w.attackFrames / 60f) * (1f + levelMod + qualityMod) * (1f + boost / 100f), w.trueDamage, 3);
-            Assert.Equal(w.affixes.FirstOrDefault(a => a.type == AffixType.EvadeAttack)?.value ?? 0f, w.evadeChance);
             if (w.depth == 1)
                 Assert.Equal((300, 120), (w.qualityPrice, w.reforgePrice));
             if (w.quality < 5)
             {
+                var before = w.affixes.Select(a => a.value).ToList();
                 w.UpgradeQuality(1);
                 Assert.Equal(1, w.qualityIncreaseCount);
+                Assert.All(before.Zip(w.affixes), p => Assert.True(p.Second.value >= p.First));
                 AssertAffixes(w, false);
             }
             w.ReRollAffixes();
@@ -287,13 +290,22 @@ public class ShopTests : GameTest
             AssertAffixes(w, true);
         }
 
-        // An upgrade counts the critical affix once
+        // An upgrade counts the critical affix once, and keeps the higher values with their bonuses
         var crit = NewWeapon(0, 1);
-        crit.quality = 0;
-        crit.affixes = new List<Affix> { new Affix { type = AffixType.CritialHitChance, value = 25f } };
+        crit.quality = 1;
+        crit.affixes = new List<Affix> { new Affix { type = AffixType.CritialHitChance, value = 25f }, new Affix { type = AffixType.BaseDamageBoost, value = 25f } };
         crit.criticalHitChance = 30f;
         crit.UpgradeQuality(0);
-        Assert.Equal(5f + crit.affixes[0].value, crit.criticalHitChance);
+        Assert.Equal(new[] { 25f, 25f }, crit.affixes.Select(a => a.value));
+        AssertAffixes(crit, false);
+
+        // With every effect taken, an upgrade still regenerates each affix and keeps its effect
+        var effects = new[] { "bleed", "chill", "burn", "poison", "bleeding", "chilled", "burning", "poisoned" };
+        var full = NewWeapon(0, 1);
+        full.quality = 3;
+        full.affixes = effects.Select((e, i) => new Affix { type = i < 4 ? AffixType.ApplyEffect : AffixType.DamageVsEffect, value = 10f, targetEffect = e }).ToList();
+        full.UpgradeQuality(1);
+        Assert.Equal(effects, full.affixes.Select(a => a.targetEffect));
     }
 
     [Fact]

@@ -59,6 +59,7 @@ public class WeaponDamage : MonoBehaviour
         float increase = 0;
         float chainLightningValue = 0;
         var effectsToApply = new List<string>();
+        bool empoweredHit = empowered; // This hit crits if it spends the empowerment
 
         if (empowered)
         {
@@ -112,7 +113,7 @@ public class WeaponDamage : MonoBehaviour
             }
         }
 
-        Color32 target = (Random.Range(0, 100) < weaponStatsGenerator.criticalHitChance || empowered) 
+        Color32 target = (Random.Range(0, 100) < weaponStatsGenerator.criticalHitChance || empoweredHit) 
         ? new Color32(229, 55, 53, 255)
         : new Color32(219, 171, 14, 255);
 

@@ -84,8 +84,15 @@ public class WeaponStatsGenerator : MonoBehaviour
             string effect = affixes[i].targetEffect;
             affixes[i] = GenerateAffix(affixes[i].type);
 
-            if (prevValue < affixes[i].value)
+            // Keeps the higher value, and the bonus it gives
+            if (prevValue > affixes[i].value)
+            {
+                if (affixes[i].type == AffixType.CritialHitChance)
+                    criticalHitChanceIncrease += prevValue - affixes[i].value;
+                else if (affixes[i].type == AffixType.BaseDamageBoost)
+                    affixDamageIncrease = prevValue / 100.0f;
                 affixes[i].value = prevValue;
+            }
 
             affixes[i].targetEffect = effect;
         }
@@ -104,6 +111,8 @@ public class WeaponStatsGenerator : MonoBehaviour
     {
         affixes.Clear();
         criticalHitChanceIncrease = 0;
+        affixDamageIncrease = 0;
+        evadeChance = 0;
         criticalHitChance = criticalHitChanceBase;
         for(int i = 0; i < affixCount; i++)
         {
@@ -366,6 +375,8 @@ public class WeaponStatsGenerator : MonoBehaviour
                 var avaliableEffects = statusEffects.Where(effect =>
                     !affixes.Any(affix => affix.targetEffect == effect)
                 ).ToList();
+                if (avaliableEffects.Count == 0) // All used: any may come again
+                    avaliableEffects = statusEffects;
 
                 // Pick a random effect from the remaining ones
                 affix.targetEffect = avaliableEffects[UnityEngine.Random.Range(0, avaliableEffects.Count)];
@@ -383,6 +394,8 @@ public class WeaponStatsGenerator : MonoBehaviour
                 var applyAvaliableEffects = applyStatusEffects.Where(effect =>
                     !affixes.Any(affix => affix.targetEffect == effect)
                 ).ToList();
+                if (applyAvaliableEffects.Count == 0) // All used: any may come again
+                    applyAvaliableEffects = applyStatusEffects;
 
                 // Pick a random effect from the remaining ones
                 affix.targetEffect = applyAvaliableEffects[UnityEngine.Random.Range(0, applyAvaliableEffects.Count)];

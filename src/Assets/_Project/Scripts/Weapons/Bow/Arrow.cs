@@ -54,6 +54,7 @@ public class Arrow : MonoBehaviour
             if (weaponDamage.empowered == false && empowered)
             {
                 bowDamage.empowered = false;
+                empowered = false;
             }
             
         // Move arrow
