@@ -49,7 +49,7 @@ public class EnemyHealth : MonoBehaviour
     [SerializeField] GameObject poisonCloud;
     [SerializeField] GameObject bloodDamage;
     [SerializeField] GameObject chillParticles;
-    private GameObject chillPrefab; // Kept when a chill is applied again
+    private GameObject chillInstance; // Kept when a chill is applied again
     public bool isChilled;
     
     //Knockback
@@ -272,14 +272,14 @@ public class EnemyHealth : MonoBehaviour
         //Until Spawn all coins
         while (coinsToSpawn > 0)
         {
-            //Calculate destory per coin amount
-            float destroyPerCoin = Mathf.Min(Mathf.Lerp(100, 700, (RoomManager.currentDepth - 1) / 29f), coinsToSpawn);
-            coinsToSpawn -= destroyPerCoin;
+            //Calculate value per coin
+            float valuePerCoin = Mathf.Min(Mathf.Lerp(100, 700, (RoomManager.currentDepth - 1) / 29f), coinsToSpawn);
+            coinsToSpawn -= valuePerCoin;
             
-            //Destory a coin and set up value
+            //Spawn a coin and set up its value
             GameObject coinInstance = Instantiate(coin, transform.position, Quaternion.identity);
             Coin coinScript = coinInstance.GetComponent<Coin>();
-            coinScript.Initialize(destroyPerCoin);
+            coinScript.Initialize(valuePerCoin);
         }
 
         foreach (string effect in enemyEffects) //Check for burn trigger
@@ -450,8 +450,8 @@ public class EnemyHealth : MonoBehaviour
                 ? spriteRenderer.bounds.center
                 : transform.Find("Torso").transform.position;
 
-            if (chillPrefab == null)
-                chillPrefab = Instantiate(chillParticles, center, Quaternion.identity, transform);
+            if (chillInstance == null)
+                chillInstance = Instantiate(chillParticles, center, Quaternion.identity, transform);
             isChilled = true;
         }
 
@@ -470,7 +470,7 @@ public class EnemyHealth : MonoBehaviour
 
         if (isChilledEffect)
         {
-            Destroy(chillPrefab);
+            Destroy(chillInstance);
             isChilled = false;
         }
 
@@ -524,17 +524,17 @@ public class EnemyHealth : MonoBehaviour
         
         spawnedEffectIcons.Clear();
 
-        List<GameObject> activeEffects = new List<GameObject>();
+        List<GameObject> activeEffectIcons = new List<GameObject>();
         if (enemyEffects.Contains("bleed"))
-            activeEffects.Add(bleedingIcon);
+            activeEffectIcons.Add(bleedingIcon);
         if (enemyEffects.Contains("burn"))
-            activeEffects.Add(burningIcon);
+            activeEffectIcons.Add(burningIcon);
         if (enemyEffects.Contains("chill"))
-            activeEffects.Add(frozenIcon);
+            activeEffectIcons.Add(frozenIcon);
         if (enemyEffects.Contains("poison"))
-            activeEffects.Add(poisonedIcon);
+            activeEffectIcons.Add(poisonedIcon);
 
-        if (activeEffects.Count == 0)
+        if (activeEffectIcons.Count == 0)
             return;
 
         float verticalPos = healthBarRed.transform.position.y + 0.2f;
@@ -544,7 +544,7 @@ public class EnemyHealth : MonoBehaviour
         
         float spacing = 0.0625f;
 
-        foreach (var prefab in activeEffects)
+        foreach (var prefab in activeEffectIcons)
         {
             GameObject instance = Instantiate(prefab, Vector3.zero, Quaternion.identity, iconHolder);
             float spriteWidth = instance.GetComponent<Renderer>().bounds.size.x;
@@ -553,7 +553,7 @@ public class EnemyHealth : MonoBehaviour
             instantiatedIcons.Add(instance);
         }
         
-        totalWidth += spacing * (activeEffects.Count - 1);
+        totalWidth += spacing * (activeEffectIcons.Count - 1);
         
         float xOffset = iconHolder.position.x - totalWidth / 2f;
 

@@ -113,7 +113,7 @@ public class WeaponDamage : MonoBehaviour
             }
         }
 
-        Color32 target = (Random.Range(0, 100) < weaponStatsGenerator.criticalHitChance || empoweredHit) 
+        Color32 hitColor = (Random.Range(0, 100) < weaponStatsGenerator.criticalHitChance || empoweredHit) 
         ? new Color32(229, 55, 53, 255)
         : new Color32(219, 171, 14, 255);
 
@@ -121,7 +121,7 @@ public class WeaponDamage : MonoBehaviour
         {
             increase += 10;
         } 
-        else if (weaponStatsGenerator.type == WeaponStatsGenerator.DamageType.Sai && target.Equals(new Color32(229, 55, 53, 255)))
+        else if (weaponStatsGenerator.type == WeaponStatsGenerator.DamageType.Sai && hitColor.Equals(new Color32(229, 55, 53, 255)))
         {
             enemy.ApplyEffects(new List<string>() { "bleed" });
         } 
@@ -137,11 +137,11 @@ public class WeaponDamage : MonoBehaviour
         enemy.ChainLightning(Damage, chainLightningValue);
 
         float finalDamage = Damage * (1.0f + increase / 100.0f);
-        if (target.Equals(new Color32(219, 171, 14, 255)))
+        if (hitColor.Equals(new Color32(219, 171, 14, 255)))
             MusicManager.PlaySFX(hit, 0.8f, 1.0f);
         else
             MusicManager.PlaySFX(crit, 0.8f, 1.0f);
-        enemy.TakeDamage(finalDamage, target);
+        enemy.TakeDamage(finalDamage, hitColor);
         enemy.ApplyEffects(effectsToApply);
 
         foreach (string effect in effectsToApply)

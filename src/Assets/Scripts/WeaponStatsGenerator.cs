@@ -372,14 +372,14 @@ public class WeaponStatsGenerator : MonoBehaviour
                 var statusEffects = new List<string> { "bleeding", "chilled", "burning", "poisoned" };
 
                 // Remove any status effects already used in other affixes
-                var avaliableEffects = statusEffects.Where(effect =>
+                var availableEffects = statusEffects.Where(effect =>
                     !affixes.Any(affix => affix.targetEffect == effect)
                 ).ToList();
-                if (avaliableEffects.Count == 0) // All used: any may come again
-                    avaliableEffects = statusEffects;
+                if (availableEffects.Count == 0) // All used: any may come again
+                    availableEffects = statusEffects;
 
                 // Pick a random effect from the remaining ones
-                affix.targetEffect = avaliableEffects[UnityEngine.Random.Range(0, avaliableEffects.Count)];
+                affix.targetEffect = availableEffects[UnityEngine.Random.Range(0, availableEffects.Count)];
 
                 float valueWeight = UnityEngine.Random.value;
                 if (valueWeight <= 0.05f) affix.value = 35f;
@@ -391,14 +391,14 @@ public class WeaponStatsGenerator : MonoBehaviour
                 var applyStatusEffects = new List<string>() { "bleed", "chill", "burn", "poison" };
 
                 // Remove any status effects already used in other affixes
-                var applyAvaliableEffects = applyStatusEffects.Where(effect =>
+                var applyAvailableEffects = applyStatusEffects.Where(effect =>
                     !affixes.Any(affix => affix.targetEffect == effect)
                 ).ToList();
-                if (applyAvaliableEffects.Count == 0) // All used: any may come again
-                    applyAvaliableEffects = applyStatusEffects;
+                if (applyAvailableEffects.Count == 0) // All used: any may come again
+                    applyAvailableEffects = applyStatusEffects;
 
                 // Pick a random effect from the remaining ones
-                affix.targetEffect = applyAvaliableEffects[UnityEngine.Random.Range(0, applyAvaliableEffects.Count)];
+                affix.targetEffect = applyAvailableEffects[UnityEngine.Random.Range(0, applyAvailableEffects.Count)];
 
                 float chanceWeight = UnityEngine.Random.value;
                 if (chanceWeight <= 0.1) affix.value = 30f;

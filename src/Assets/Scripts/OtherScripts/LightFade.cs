@@ -11,11 +11,11 @@ public class LightFade : MonoBehaviour
         Light2D light = GetComponent<Light2D>();
         if(light != null)
         {
-            StartCoroutine(cd(light, duration));
+            StartCoroutine(FadeOut(light, duration));
         }
     }
 
-    internal static IEnumerator cd(Light2D light, float duration)
+    internal static IEnumerator FadeOut(Light2D light, float duration)
     {
         float startIntensity = light.intensity;
         float elapsed = 0f;

@@ -341,9 +341,9 @@ public class PlayerMenuManager : MonoBehaviour
     }
 
     // Executes blacksmith functionality upon player pressing a button.
-    public void CheckBlacksmithPrice(GameObject gameObject)
+    public void CheckBlacksmithPrice(GameObject selectedButton)
     {
-        if (gameObject.name == "QualityButton")
+        if (selectedButton.name == "QualityButton")
         {
             if (CoinManager.coins >= weaponStats.qualityPrice)
             {

@@ -11,9 +11,9 @@ public class WeaponGenerator : MonoBehaviour
     private void Start()
     {
         GameObject weaponObj = Instantiate(weaponPrefabs[Random.Range(0, weaponPrefabs.Count)], transform.position, Quaternion.identity, transform);
-        WeaponStatsGenerator weaponGenerator = weaponObj.GetComponent<WeaponStatsGenerator>();
+        WeaponStatsGenerator weaponStatsGenerator = weaponObj.GetComponent<WeaponStatsGenerator>();
 
-        weaponGenerator.depth = RoomManager.currentDepth + depthIncrease;
-        weaponGenerator.Initialize();
+        weaponStatsGenerator.depth = RoomManager.currentDepth + depthIncrease;
+        weaponStatsGenerator.Initialize();
     }
 }

@@ -8,7 +8,7 @@ public class BatAI : MonoBehaviour
     [SerializeField] private SpriteRenderer spriteRenderer;
     [SerializeField] private GameObject chillIcon;
 
-    private GameObject warningPrefab;
+    private GameObject warningInstance;
     public bool returning;
     private Vector2 startPosition;
     private Vector2 targetPosition;
@@ -22,7 +22,7 @@ public class BatAI : MonoBehaviour
         player = GameObject.Find("Cyrus");
         startPosition = new Vector2(transform.position.x, transform.position.y);
         targetPosition = new Vector2(player.transform.position.x, player.transform.position.y);
-        warningPrefab = Instantiate(warning, targetPosition, Quaternion.identity);
+        warningInstance = Instantiate(warning, targetPosition, Quaternion.identity);
     }
 
     public void Initialize(GameObject vampireParent)
@@ -37,7 +37,7 @@ public class BatAI : MonoBehaviour
 
         if (vampire == null)
         {
-            Destroy(warningPrefab);
+            Destroy(warningInstance);
             Destroy(gameObject);
         }
 
@@ -47,7 +47,7 @@ public class BatAI : MonoBehaviour
 
             if (Vector3.Distance(transform.position, targetPosition) < 0.1f)
             {
-                Destroy(warningPrefab);
+                Destroy(warningInstance);
                 returning = true;
             }
         }

@@ -132,11 +132,11 @@ public class SkeletonAI : MonoBehaviour
         while (timer < lungeDuration)
         {
             float t = timer / lungeDuration;
-            Vector2 horizonal = Vector2.Lerp(start, end, t);
+            Vector2 horizontal = Vector2.Lerp(start, end, t);
             float vertical = Mathf.Sin(t * Mathf.PI) * lungeHeight;
 
-            transform.position = new Vector3(horizonal.x, horizonal.y + vertical, transform.position.z);
-            shadow.position = new Vector3(horizonal.x, horizonal.y - 1f, transform.position.z);
+            transform.position = new Vector3(horizontal.x, horizontal.y + vertical, transform.position.z);
+            shadow.position = new Vector3(horizontal.x, horizontal.y - 1f, transform.position.z);
 
             timer += Time.deltaTime;
             yield return null;

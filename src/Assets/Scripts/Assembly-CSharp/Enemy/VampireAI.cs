@@ -114,8 +114,8 @@ public class VampireAI : MonoBehaviour
         healthBar.SetActive(false);
         boxCollider2D.enabled = false;
 
-        GameObject batPrefab = Instantiate(bat, transform.position, Quaternion.identity);
-        BatAI batAI = batPrefab.GetComponent<BatAI>();
+        GameObject batInstance = Instantiate(bat, transform.position, Quaternion.identity);
+        BatAI batAI = batInstance.GetComponent<BatAI>();
         batAI.Initialize(this.gameObject);
 
         if (enemyHealth.isChilled)
@@ -124,7 +124,7 @@ public class VampireAI : MonoBehaviour
             StartCoroutine(batAI.SpawnChill());
         }
 
-        while (batPrefab != null)
+        while (batInstance != null)
         {
             yield return null;
         }

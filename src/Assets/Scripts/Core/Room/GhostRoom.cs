@@ -20,9 +20,9 @@ public class GhostRoom : MonoBehaviour
     //Start Called In Instantiation
     void Start()
     {
-        GameObject dynamicCullingObject = GameObject.Find("RoomManager");
-        roomManager = dynamicCullingObject.GetComponent<RoomManager>();
-        dynamicCulling = dynamicCullingObject.GetComponent<DynamicCulling>();
+        GameObject roomManagerObject = GameObject.Find("RoomManager");
+        roomManager = roomManagerObject.GetComponent<RoomManager>();
+        dynamicCulling = roomManagerObject.GetComponent<DynamicCulling>();
     }
 
     //Checks Collisions

@@ -167,7 +167,7 @@ public class RoomArtGenerator : MonoBehaviour
         Instantiate(roomManager.enemyRoomPrefabs[randomIndex], transform.position, Quaternion.identity, transform);
         
         //Resets Filter For Room Filters
-        roomManager.ResetAcitveArtPlacement();
+        roomManager.ResetActiveArtPlacement();
     }
 
     //Gives The Room A "Survey Color" Mask

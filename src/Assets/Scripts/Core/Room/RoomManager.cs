@@ -238,7 +238,7 @@ public class RoomManager : MonoBehaviour
     }
 
     //Coroutine for Art Generatino Toggle
-    public void ResetAcitveArtPlacement()
+    public void ResetActiveArtPlacement()
     {
         Invoke("ResetArtPlacement", 0.25f);
     }
