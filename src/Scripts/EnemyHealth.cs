@@ -286,7 +286,7 @@ public class EnemyHealth : MonoBehaviour
         {
             if (effect == "burn")
             {
-                GameObject fireParticles = Instantiate(fireDeath, transform.position, Quaternion.identity);
+                Instantiate(fireDeath, transform.position, Quaternion.identity);
             }
         }
         
@@ -323,7 +323,7 @@ public class EnemyHealth : MonoBehaviour
             yield return null;
         }
         
-        TakeDamage(maxHealth, new Color32(219, 171, 14, 255));
+        TakeDamage(maxHealth, orangeColor);
         Death(false);
     }
     
@@ -512,7 +512,7 @@ public class EnemyHealth : MonoBehaviour
         Vector3 spawnPosition = new Vector3(transform.position.x, minY, transform.position.z);
 
         // Instantiate the poison cloud at the correct position
-        GameObject poisonCloudInstance = Instantiate(poisonCloud, spawnPosition, Quaternion.identity);
+        Instantiate(poisonCloud, spawnPosition, Quaternion.identity);
     }
     
     private void PositionEffectIcons()

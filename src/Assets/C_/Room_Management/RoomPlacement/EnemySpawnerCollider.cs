@@ -118,7 +118,7 @@ public class EnemySpawnerCollider : MonoBehaviour
             vampire.roomCenter = new Vector2(transform.position.x, transform.position.y);
             vampire.Run();
         }
-        aliveEnemies.Add(enemy.gameObject);
+        aliveEnemies.Add(enemy);
         yield return new WaitForSeconds(0.25f);
         Destroy(particles);
         StartCoroutine(UpdateGates());

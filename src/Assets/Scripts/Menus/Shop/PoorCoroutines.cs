@@ -21,8 +21,8 @@ public class PoorCoroutines : MonoBehaviour
     //Actual Coroutine Running
     IEnumerator ShowPoorText()
     {
-        TextMeshProUGUI tmp = this.gameObject.transform.GetComponent<TextMeshProUGUI>();
-        this.gameObject.transform.gameObject.SetActive(true);
+        TextMeshProUGUI tmp = GetComponent<TextMeshProUGUI>();
+        gameObject.SetActive(true);
         tmp.alpha = 1f;
         yield return new WaitForSecondsRealtime(0.5f);
         float duration = 0.5f;
@@ -35,6 +35,6 @@ public class PoorCoroutines : MonoBehaviour
         }
         tmp.alpha = 0f;
         tmp.text = "Not enough coins";
-        this.gameObject.transform.gameObject.SetActive(false);
+        gameObject.SetActive(false);
     }
 }

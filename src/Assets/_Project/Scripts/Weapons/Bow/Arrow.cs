@@ -23,8 +23,7 @@ public class Arrow : MonoBehaviour
         bowDamage = bowAnimator.GetComponent<WeaponDamage>();
         
         // Set direction to be the direction the bow is pointing towards (normalized)
-            Vector2 temp = bowAnimator.direction.normalized;
-            direction = temp;
+            direction = (Vector2)bowAnimator.direction.normalized;
             
             if (direction != Vector3.zero)
             {

@@ -123,8 +123,7 @@ public class BowAnimator : MonoBehaviour, IWeapon
                 if (nearestEnemy == null)
                 {
                     // Fire straight when no enemies are found
-                    float direction = Mathf.Sign(cyrus.localScale.x);
-                    this.direction = new Vector3(direction, 0f, 0f);
+                    direction = new Vector3(Mathf.Sign(cyrus.localScale.x), 0f, 0f);
 
                     transform.rotation = Quaternion.Euler(0f, 0f, 0f);
 
