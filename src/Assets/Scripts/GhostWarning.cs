@@ -39,28 +39,28 @@ public class GhostWarning : MonoBehaviour
         RectTransform bgRT = textBackground.GetComponent<RectTransform>();
         RectTransform groupRT = textGroup.GetComponent<RectTransform>();
 
-        // 1. Animate the background sliding into the center.
+        // Animate the background sliding into the center.
         StartCoroutine(AnimatePosition(bgRT, backgroundStart, center, 0.75f, EaseOutExpo));
 
         // Wait until the background is near the center before starting the group animation.
         yield return new WaitForSecondsRealtime(0.5f);
 
-        // 2. Animate the text group sliding into the center.
+        // Animate the text group sliding into the center.
         StartCoroutine(AnimatePosition(groupRT, groupStart, center, 1f, EaseOutExpo));
 
-        // 3. Wait for the group's arrival.
+        // Wait for the group's arrival.
         yield return new WaitForSecondsRealtime(1f);
 
-        // 4. Animate a quick wiggle for the text group: move right by 20.
+        // Animate a quick wiggle for the text group: move right by 20.
         yield return StartCoroutine(AnimatePosition(groupRT, center, center + new Vector2(20f, 0), 1f, EaseOutCubic));
 
-        // 5. Animate the text group sliding out off-screen (faster than its entry).
+        // Animate the text group sliding out off-screen (faster than its entry).
         StartCoroutine(AnimatePosition(groupRT, groupRT.anchoredPosition, groupEnd, 0.75f, EaseInExpo));
 
         // Wait until the group finishes its exit to start the background animation.
         yield return new WaitForSecondsRealtime(0.5f);
 
-        // 6. Animate the background sliding out.
+        // Animate the background sliding out.
         StartCoroutine(AnimatePosition(bgRT, center, new Vector2(2022f, -154), 0.75f, EaseInExpo));
 
         yield return new WaitForSecondsRealtime(1f);

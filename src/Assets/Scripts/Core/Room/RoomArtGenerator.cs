@@ -187,28 +187,28 @@ public class RoomArtGenerator : MonoBehaviour
     //Sets Color For Torches Based On Type Of Room And Refits Color For Specific Rooms Like Yellow
     public void ApplyColor()
     {
-        // 1. Lookup animator
+        // Lookup animator
         if (!controllerMap.TryGetValue(torchColor, out var animator) || animator == null)
         {
             Debug.LogWarning($"No animator controller assigned for {torchColor}");
             return;
         }
 
-        // 2. Lookup color
+        // Lookup color
         if (!lightColorMap.TryGetValue(torchColor, out Color lightColor))
         {
             Debug.LogWarning($"No light color defined for {torchColor}");
             return;
         }
 
-        // 3. Activate + assign animator controller
+        // Activate + assign animator controller
         torchFlamesRoot.SetActive(true);
 
-        // 4. Apply to cached animators
+        // Apply to cached animators
         foreach (var anim in cachedAnimators)
             anim.runtimeAnimatorController = animator;
 
-        // 5. Apply to cached torch lights + per-type overrides
+        // Apply to cached torch lights + per-type overrides
         foreach (var light in cachedLights)
         {
             light.color = lightColor;

@@ -101,9 +101,9 @@ public class RoomManager : MonoBehaviour
 
             //Calls Filters At SpawnPoints To Seek Valid Rooms
             if (projectedRooms >= dungeonComplexity)
-                spawnPointScript.CheckAndSpawn(false); //Ghost Spawn
+                spawnPointScript.CheckAndSpawn(false); //Ending Spawn
             else
-                spawnPointScript.CheckAndSpawn(true); //Ending Spawn
+                spawnPointScript.CheckAndSpawn(true); //Ghost Spawn
             spawnPoints.RemoveAt(0);
         }
 
